@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.Web.Mvc;
+using System.Web.Configuration;
 using System.Web.Routing;
 using System.Web.Security;
 using MvcBBS.Code;
