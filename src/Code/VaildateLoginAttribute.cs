@@ -54,7 +54,7 @@ namespace MvcBBS.Code
                         isMatch = false;
                     //如果没有权限，转向无权限提示页面
                     if (!isMatch)
-                        filterContext.Result = new RedirectToRouteResult("Default", new RouteValueDictionary(new { Shared = "UserAuthorizedError" }));
+                        filterContext.Result = new ViewResult { ViewName = "UserAuthorizedError" };
                 }
             }
             else
