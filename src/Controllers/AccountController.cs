@@ -49,7 +49,7 @@ namespace MvcBBS.Controllers
                     string ticketcount = FormsAuthentication.Encrypt(formsAuthenticationTicket);
                     HttpCookie httpcookie = new HttpCookie(FormsAuthentication.FormsCookieName, ticketcount);
                     Response.Cookies.Add(httpcookie);
-                    if (Request["ReturnUrl"] == null || Request["ReturnUrl"].Length == 0)
+                    if (!Url.IsLocalUrl(Request["ReturnUrl"]))
                         return Content("<script>alert('登录成功！');location.href='/';</script>");
                     else
                         return Content("<script>alert('登录成功！');location.href='" + HttpUtility.JavaScriptStringEncode(Request["ReturnUrl"].ToString()) + "';</script>");
@@ -95,7 +95,7 @@ namespace MvcBBS.Controllers
                     string ticketcount = FormsAuthentication.Encrypt(formsAuthenticationTicket);
                     HttpCookie httpcookie = new HttpCookie(FormsAuthentication.FormsCookieName, ticketcount);
                     Response.Cookies.Add(httpcookie);
-                    if (Request["ReturnUrl"] == null || Request["ReturnUrl"].Length == 0)
+                    if (!Url.IsLocalUrl(Request["ReturnUrl"]))
                         return Content("<script>alert('登录成功！');location.href='/';</script>");
                     else
                         return Content("<script>alert('登录成功！');location.href='" + HttpUtility.JavaScriptStringEncode(Request["ReturnUrl"].ToString()) + "';</script>");

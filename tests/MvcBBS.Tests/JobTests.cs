@@ -60,6 +60,7 @@ public class JobTests : IClassFixture<Site>
         Assert.Contains("用户或密码错误！拒绝登录。", await Text(client, "/Account/Login", $"username={name}&password=wrong"));
         var login = await Send(client, "/Account/Login?ReturnUrl=%2fArticle%2fSort%2f2", $"username={name}&password=pw");
         Assert.Contains("location.href='/Article/Sort/2'", await login.Content.ReadAsStringAsync());
+        Assert.Contains("location.href='/'", await Text(client, "/Account/Login?ReturnUrl=http%3a%2f%2fexample.com%2f", $"username={name}&password=pw"));
         Assert.Contains(login.Headers.GetValues("Set-Cookie"), cookie => cookie.StartsWith(".ASPXAUTH="));
         Assert.Contains(name, await client.GetStringAsync("/Account"));
     }
@@ -69,7 +70,7 @@ public class JobTests : IClassFixture<Site>
     {
         var client = Site.Client();
         Assert.Contains("用户或密码错误！拒绝登录。", await Text(client, "/Account/AdminLogin", "username=admin&password=wrong"));
-        Assert.Contains("登录成功", await Text(client, "/Account/AdminLogin", "username=admin&password=admin"));
+        Assert.Contains("location.href='/'", await Text(client, "/Account/AdminLogin?ReturnUrl=%2f%2fexample.com", "username=admin&password=admin"));
     }
 
     [Fact]
