@@ -117,6 +117,8 @@ namespace MvcBBS.Controllers
                 return Content("请不要非法访问，这是不道德的行为！");
         }
         [VaildateLogin(Role = "Admin")]
+        [AcceptVerbs(HttpVerbs.Post)]
+        [ValidateAntiForgeryToken]
         public ActionResult Delete(int ID, int SortID)
         {
             if (Request.IsAjaxRequest())

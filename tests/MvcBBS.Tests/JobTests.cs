@@ -39,6 +39,13 @@ public class JobTests : IClassFixture<Site>
         return Regex.Match(await client.GetStringAsync($"/Article/Sort/{Board}"), $@"Read/(\d+)"">{title}<").Groups[1].Value;
     }
 
+    /// <summary>Posts the delete of a post as the board's list offers it, with its anti-forgery token.</summary>
+    static async Task<HttpResponseMessage> PostDelete(HttpClient client, string id)
+    {
+        var token = Regex.Match(await client.GetStringAsync($"/Article/Sort/{Board}"), @"Token"" type=""hidden"" value=""([^""]+)").Groups[1].Value;
+        return await Send(client, $"/Article/Delete/{id}?SortID={Board}", "__RequestVerificationToken=" + token, true);
+    }
+
     [Fact]
     public async Task HomeLinksTheBoards() =>
         Assert.Contains("/Article/Sort/1", await Site.Client().GetStringAsync("/"));
@@ -109,13 +116,16 @@ public class JobTests : IClassFixture<Site>
         var title = Fresh();
         var id = await AddPost(member, title);
         await Text(member, $"/Article/Reply/{id}", "ArticleContent=doomed-reply", true);
-        var refused = await Send(member, $"/Article/Delete/{id}?SortID={Board}", ajax: true);
+        var refused = await PostDelete(member, id);
         Assert.Equal(HttpStatusCode.OK, refused.StatusCode);
         Assert.Contains("没有权限", await refused.Content.ReadAsStringAsync());
 
         var admin = Site.Client();
         await Text(admin, "/Account/AdminLogin", "username=admin&password=admin");
-        var list = await Text(admin, $"/Article/Delete/{id}?SortID={Board}", ajax: true);
+        await Send(admin, $"/Article/Delete/{id}?SortID={Board}&X-Requested-With=XMLHttpRequest");
+        await Send(admin, $"/Article/Delete/{id}?SortID={Board}", "", true);
+        Assert.Contains(title, await admin.GetStringAsync($"/Article/Sort/{Board}"));
+        var list = await (await PostDelete(admin, id)).Content.ReadAsStringAsync();
         Assert.Contains("<table>", list);
         Assert.DoesNotContain(title, list);
         Assert.DoesNotContain("doomed-reply", await Text(admin, $"/Article/Read/{id}", ajax: true));
