@@ -52,7 +52,7 @@ namespace MvcBBS.Controllers
                     if (!Url.IsLocalUrl(Request["ReturnUrl"]))
                         return Content("<script>alert('登录成功！');location.href='/';</script>");
                     else
-                        return Content("<script>alert('登录成功！');location.href='" + HttpUtility.JavaScriptStringEncode(Request["ReturnUrl"].ToString()) + "';</script>");
+                        return Content("<script>alert('登录成功！');location.href='" + HttpUtility.JavaScriptStringEncode(Request["ReturnUrl"]) + "';</script>");
                 }
                 else
                     ViewData["u"] = "用户或密码错误！拒绝登录。";
@@ -98,7 +98,7 @@ namespace MvcBBS.Controllers
                     if (!Url.IsLocalUrl(Request["ReturnUrl"]))
                         return Content("<script>alert('登录成功！');location.href='/';</script>");
                     else
-                        return Content("<script>alert('登录成功！');location.href='" + HttpUtility.JavaScriptStringEncode(Request["ReturnUrl"].ToString()) + "';</script>");
+                        return Content("<script>alert('登录成功！');location.href='" + HttpUtility.JavaScriptStringEncode(Request["ReturnUrl"]) + "';</script>");
                 }
                 else
                     ViewData["u"] = "用户或密码错误！拒绝登录。";

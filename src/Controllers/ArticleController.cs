@@ -37,8 +37,7 @@ namespace MvcBBS.Controllers
             {
                 ViewData["ID"] = id.ToString();
                 ViewData["ParentData"] = BLL.GetModel(id);
-                List<MvcBBS.Model.Article> childData = BLL.GetChildModelList(id);
-                ViewData["childData"] = childData;
+                ViewData["childData"] = BLL.GetChildModelList(id);
                 BLL.UpdateRead(id);//回复查看次数
                 return View();
             }
