@@ -46,8 +46,8 @@ namespace MvcBBS.Controllers
                 {
                     string userData = "User";
                     FormsAuthenticationTicket formsAuthenticationTicket = new FormsAuthenticationTicket(1, username, DateTime.Now, DateTime.Now.AddMinutes(30), false, userData, "/");
-                    string ticketcount = FormsAuthentication.Encrypt(formsAuthenticationTicket);
-                    HttpCookie httpcookie = new HttpCookie(FormsAuthentication.FormsCookieName, ticketcount);
+                    string encryptedTicket = FormsAuthentication.Encrypt(formsAuthenticationTicket);
+                    HttpCookie httpcookie = new HttpCookie(FormsAuthentication.FormsCookieName, encryptedTicket);
                     Response.Cookies.Add(httpcookie);
                     if (!Url.IsLocalUrl(Request["ReturnUrl"]))
                         return Content("<script>alert('登录成功！');location.href='/';</script>");
@@ -92,8 +92,8 @@ namespace MvcBBS.Controllers
                     Session["Flag"]="1";
                     string userData = "Admin";
                     FormsAuthenticationTicket formsAuthenticationTicket = new FormsAuthenticationTicket(1, username, DateTime.Now, DateTime.Now.AddMinutes(30), false, userData, "/");
-                    string ticketcount = FormsAuthentication.Encrypt(formsAuthenticationTicket);
-                    HttpCookie httpcookie = new HttpCookie(FormsAuthentication.FormsCookieName, ticketcount);
+                    string encryptedTicket = FormsAuthentication.Encrypt(formsAuthenticationTicket);
+                    HttpCookie httpcookie = new HttpCookie(FormsAuthentication.FormsCookieName, encryptedTicket);
                     Response.Cookies.Add(httpcookie);
                     if (!Url.IsLocalUrl(Request["ReturnUrl"]))
                         return Content("<script>alert('登录成功！');location.href='/';</script>");
