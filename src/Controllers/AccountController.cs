@@ -60,9 +60,9 @@ namespace MvcBBS.Controllers
             return View();
         }
         #endregion
-        #region 登录
+        #region 管理员登录
         /// <summary>
-        /// 用户登录
+        /// 管理员登录
         /// </summary>
         [AcceptVerbs(HttpVerbs.Get)]
         public ActionResult AdminLogin()
@@ -71,7 +71,7 @@ namespace MvcBBS.Controllers
         }
 
         /// <summary>
-        /// 用户登录
+        /// 管理员登录
         /// </summary>
         [AcceptVerbs(HttpVerbs.Post)]
         public ActionResult AdminLogin(string username, string password)
